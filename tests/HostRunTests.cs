@@ -80,5 +80,13 @@ namespace Subassembly.Tests
             File.WriteAllText(Template, "not C#");
             Assert.Contains("Failed to compile assembly from source!", Run("Draw", 1));
         }
+
+        [Fact]
+        public void BuiltProxyIsLoadedWithoutTheTemplate()
+        {
+            Run("Draw");
+            File.Delete(Template);
+            Assert.Equal(Line("Draw"), Run("Draw"));
+        }
     }
 }

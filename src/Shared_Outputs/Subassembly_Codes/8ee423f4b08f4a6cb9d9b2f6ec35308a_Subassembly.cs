@@ -42,7 +42,7 @@ namespace Subassembly
             }
             else
             {
-                return;//the proxyDLLFile exists, but there is no proxyDLLTemplateFile to rebuild it from
+                //the proxyDLLFile exists, but there is no proxyDLLTemplateFile to rebuild it from
             }
 
             if (brebuildProxyDLLFile)
