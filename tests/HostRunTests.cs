@@ -75,10 +75,14 @@ namespace Subassembly.Tests
         }
 
         [Fact]
-        public void TemplateThatDoesNotCompileFailsTheRun()
+        public void ProxyThatDoesNotCompileOrLoadFailsTheRun()
         {
             File.WriteAllText(Template, "not C#");
             Assert.Contains("Failed to compile assembly from source!", Run("Draw", 1));
+
+            File.WriteAllText(ProxyDLL, "not a DLL");
+            File.SetLastWriteTime(Template, File.GetLastWriteTime(ProxyDLL).AddHours(-1));
+            Assert.Contains("Failed to load the proxy assembly", Run("Draw", 1));
         }
 
         [Fact]

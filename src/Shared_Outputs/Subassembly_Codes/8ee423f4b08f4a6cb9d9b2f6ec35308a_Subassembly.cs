@@ -82,9 +82,9 @@ namespace Subassembly
 
                 _subassemblyProxy = Activator.CreateInstance(myType);//create the subassemby object instance              
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                throw new System.ApplicationException("Failed to load the proxy assembly " + dllFile, e);
             }                       
         }
 
