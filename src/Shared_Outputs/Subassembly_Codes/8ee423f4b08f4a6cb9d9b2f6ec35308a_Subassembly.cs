@@ -54,10 +54,7 @@ namespace Subassembly
                 sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.3.854.0");
 
                 //compile and create 8ee423f4b08f4a6cb9d9b2f6ec35308a_Proxy.dll based on the proxy source code
-                string winFormsDLLPath = "System.Windows.Forms.dll";
-                string csharpDLLPath = "Microsoft.CSharp.dll";
-                string systemDLLPath = "System.dll";
-                string[] assembliesReferenced = new string[] { winFormsDLLPath, csharpDLLPath, systemDLLPath }; 
+                string[] assembliesReferenced = new string[] { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
 
                 if (File.Exists(proxyDLLFile))
                     File.Delete(proxyDLLFile);
